@@ -15,7 +15,8 @@ public class GameController : MonoBehaviour
         OnGround,
 		Win,
 		GameOver,
-        ScoreHistory
+        ScoreHistory,
+        GameStart
     }
 
 	public GameState currentGameState;
