@@ -43,7 +43,6 @@ public class UFOTriggerControll : MonoBehaviour {
 				float temp = GameObject.Find("GameData").GetComponent<GameData>().currentDuration;
 				GameObject.Find("GameData").GetComponent<GameData>().WinScore = (int)Mathf.Clamp(40000/temp,500,5000);
 
-				GameObject.Find ("GameData").GetComponent<GameData> ().CompareHighscore ();
 				// Increments an amount of the UI
 				GameObject.Find ("GameData").GetComponent<GameData> ().NumberOfCompletion++;
 
@@ -53,6 +52,7 @@ public class UFOTriggerControll : MonoBehaviour {
 
 				// Tree has been collected, so the game is won.
 				GameObject.Find ("GameController").GetComponent<GameController> ().currentGameState = GameController.GameState.Win;
+				GameObject.Find ("GameData").GetComponent<GameData> ().CompareHighscore ();
 
 				// Log
 				Debug.Log ("Harvest completed");
