@@ -163,6 +163,7 @@ public static class Player
             Console.WriteLine("No button has the handler " + handler);
         else
             target.GetType().GetMethod(handler, flags, Type.EmptyTypes).Invoke(target, null);
+        Run(1 / 60.0);
     }
 
     // The mouse goes down at one screen point, moves to the other over half a second, and goes up.
