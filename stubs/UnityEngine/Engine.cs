@@ -28,7 +28,8 @@ namespace UnityEngine
             AudioListener.pause = false;
         }
 
-        // One frame of dt seconds; it never sleeps, the host paces it.
+        // One frame of dt seconds; it never sleeps, the host paces it. A behaviour created or activated gets OnEnable,
+        // then Start, at the head of the next frame.
         public static void Step(float dt)
         {
             Time.deltaTime = dt;

@@ -31,15 +31,15 @@ namespace UnityEngine
         {
             var map = new Dictionary<Object, Object>();
             var clone = Copy((GameObject)(Object)original, map);
+            // Field values that point into the copied hierarchy point into the copy.
             foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)))
-                for (var type = pair.Key.GetType(); type != typeof(MonoBehaviour) && type != typeof(Component); type = type.BaseType)
+                for (var type = pair.Key.GetType(); type != typeof(Component); type = type.BaseType)
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        var value = field.GetValue(pair.Key);
-                        field.SetValue(pair.Value, value is Object o && map.TryGetValue(o, out var copy) ? copy : value);
-                    }
-            foreach (var pair in map.Where(p => p.Key is Behaviour))
-                ((Behaviour)pair.Value).enabled = ((Behaviour)pair.Key).enabled;
+                        if (type != typeof(MonoBehaviour))
+                        {
+                            var value = field.GetValue(pair.Key);
+                            field.SetValue(pair.Value, value is Object o && map.TryGetValue(o, out var copy) ? copy : value);
+                        }
             clone.name += "(Clone)";
             clone.transform.localPosition = position;
             clone.transform.localRotation = rotation;
