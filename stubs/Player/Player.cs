@@ -107,11 +107,11 @@ public static class Player
         }
         game.treeObject = tree;
 
-        var ufo = Prefab("UFO", typeof(UFOTriggerControll), typeof(AudioSource), typeof(BoxCollider));
+        var ufo = Prefab("UFO", typeof(UFOTriggerController), typeof(AudioSource), typeof(BoxCollider));
         ufo.GetComponent<AudioSource>().clip = Asset<AudioClip>("Harvested");
         ufo.GetComponent<BoxCollider>().isTrigger = true;
         ufo.GetComponent<BoxCollider>().size = new Vector3(1.5f, 0.5f, 1);
-        var beam = Make("Beam", ufo, typeof(UFOLiightController), typeof(AudioSource), typeof(BoxCollider)).GetComponent<BoxCollider>();
+        var beam = Make("Beam", ufo, typeof(UFOLightController), typeof(AudioSource), typeof(BoxCollider)).GetComponent<BoxCollider>();
         beam.GetComponent<AudioSource>().clip = Asset<AudioClip>("Beaming");
         (beam.isTrigger, beam.center, beam.size) = (true, new Vector3(0, -5, 0), new Vector3(1.5f, 10, 1));
         game.UFOObject = ufo;

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// U F O trigger. This object is the cube that will collect the right cube
 /// </summary>
-public class UFOTriggerControll : MonoBehaviour {
+public class UFOTriggerController : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Place UFO somewhere horizontally between 1.9 and 8.9

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// UFO light.
 /// </summary>
-public class UFOLiightController : MonoBehaviour {
+public class UFOLightController : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 	
