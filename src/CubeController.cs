@@ -169,12 +169,12 @@ public class CubeController : MonoBehaviour {
 
 			angleB = 90 - angleA;
 
-			GameObject cubeA = Instantiate (treeCube, new Vector3 (0f, 0f, 0f), transform.rotation) as GameObject;
+			GameObject cubeA = Instantiate (treeCube, new Vector3 (0f, 0f, 0f), transform.rotation);
 			cubeA.name = name + "CubeA_" + iternationNum;
 			GameObject.Find ("Tree").GetComponent<TreeController>().cubeCount++;
 			cubeA.GetComponent<CubeController> ().CubeNumber = GameObject.Find ("Tree").GetComponent<TreeController>().cubeCount;
 
-			GameObject cubeB = Instantiate (treeCube, new Vector3 (0f, 0f, 0f), transform.rotation) as GameObject;
+			GameObject cubeB = Instantiate (treeCube, new Vector3 (0f, 0f, 0f), transform.rotation);
 			cubeB.name = name + "CubeB_" + iternationNum;
 			GameObject.Find ("Tree").GetComponent<TreeController>().cubeCount++;
 			cubeB.GetComponent<CubeController> ().CubeNumber = GameObject.Find ("Tree").GetComponent<TreeController>().cubeCount;

@@ -28,7 +28,7 @@ public class ForceController : MonoBehaviour {
 
 	void CreateExplosion() {
 			Vector3 explosionPos = transform.position;
-			GameObject gameObject = Instantiate (explosionObject, transform.position, transform.rotation) as GameObject;
+			GameObject gameObject = Instantiate (explosionObject, transform.position, transform.rotation);
 			gameObject.transform.parent = transform;
 			transform.FindChild ("Sphere").GetComponent<AudioSource> ().Play ();
 

@@ -208,7 +208,7 @@ public class GameController : MonoBehaviour
         gameStatistics.transform.FindChild("Board").FindChild("InfoRow (1)").FindChild("Text").GetComponent<Text>().text = "Gameplays: "
             + modelObject.GetComponent<GameData>().NumberOfGameplays;
 
-        float c = (float)((float)modelObject.GetComponent<GameData>().NumberOfCompletion / (float)modelObject.GetComponent<GameData>().NumberOfGameplays * 100);
+        float c = (float)modelObject.GetComponent<GameData>().NumberOfCompletion / modelObject.GetComponent<GameData>().NumberOfGameplays * 100;
         if (float.IsNaN(c) == true || float.IsInfinity(c) == true)
         {
             c = 0;
@@ -217,7 +217,7 @@ public class GameController : MonoBehaviour
             + modelObject.GetComponent<GameData>().NumberOfCompletion + " ("
             + c.ToString("N1") + "%)";
 
-        float or = (float)((float)modelObject.GetComponent<GameData>().NumberOfOutOfRange / (float)modelObject.GetComponent<GameData>().NumberOfGameplays * 100);
+        float or = (float)modelObject.GetComponent<GameData>().NumberOfOutOfRange / modelObject.GetComponent<GameData>().NumberOfGameplays * 100;
         if (float.IsNaN(or) == true || float.IsInfinity(or) == true)
         {
             or = 0;
@@ -226,7 +226,7 @@ public class GameController : MonoBehaviour
             + modelObject.GetComponent<GameData>().NumberOfOutOfRange + " ("
             + or.ToString("N1") + "%)";
 
-        float ct = (float)((float)modelObject.GetComponent<GameData>().NumberOfContamination / (float)modelObject.GetComponent<GameData>().NumberOfGameplays * 100);
+        float ct = (float)modelObject.GetComponent<GameData>().NumberOfContamination / modelObject.GetComponent<GameData>().NumberOfGameplays * 100;
         if (float.IsNaN(ct) == true || float.IsInfinity(ct) == true)
         {
             ct = 0;
@@ -311,7 +311,7 @@ public class GameController : MonoBehaviour
         if (hasCreatedTree == false)
         {
             hasCreatedTree = true;
-            GameObject treeObjectInstance = Instantiate(treeObject, modelObject.GetComponent<GameData>().treeSpawnPosition, viewObject.transform.rotation) as GameObject;
+            GameObject treeObjectInstance = Instantiate(treeObject, modelObject.GetComponent<GameData>().treeSpawnPosition, viewObject.transform.rotation);
 			treeObjectInstance.gameObject.name = "Tree";
             treeObjectInstance.transform.parent = viewObject.transform;
         }
@@ -319,7 +319,7 @@ public class GameController : MonoBehaviour
         if (hasCreatedUFO == false)
         {
             hasCreatedUFO = true;
-            GameObject UFOObjectInstance = Instantiate(UFOObject, modelObject.GetComponent<GameData>().UFOSpawnPosition, viewObject.transform.rotation) as GameObject;
+            GameObject UFOObjectInstance = Instantiate(UFOObject, modelObject.GetComponent<GameData>().UFOSpawnPosition, viewObject.transform.rotation);
 			UFOObjectInstance.gameObject.name = "UFO";
             UFOObjectInstance.transform.parent = viewObject.transform;
         }
@@ -327,7 +327,7 @@ public class GameController : MonoBehaviour
         if (hasCreatedForceSphere == false)
         {
             hasCreatedForceSphere = true;
-            GameObject forceSphereObjectInstance = Instantiate(forceSphereObject, modelObject.GetComponent<GameData>().forceSpherePosition, viewObject.transform.rotation) as GameObject;
+            GameObject forceSphereObjectInstance = Instantiate(forceSphereObject, modelObject.GetComponent<GameData>().forceSpherePosition, viewObject.transform.rotation);
 			forceSphereObjectInstance.gameObject.name = "ForceSphere";
             forceSphereObjectInstance.transform.parent = viewObject.transform;
         }

@@ -24,8 +24,6 @@ namespace UnityEngine
         public override bool Equals(object other) => base.Equals(other);
         public override int GetHashCode() => base.GetHashCode();
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Instantiate<Object>(original, position, rotation);
-
         // Copies the whole hierarchy with every component's fields into the scene, at that world pose and with no parent.
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
