@@ -290,13 +290,9 @@ public class GameController : MonoBehaviour
 
     void DestroyOldGame()
     {
-        GameObject treeObject = GameObject.Find("Tree").gameObject;
-		GameObject UFOObject = GameObject.Find("UFO").gameObject;
-        GameObject forceSphere = GameObject.Find("ForceSphere").gameObject;
-
-        Destroy(treeObject);
-        Destroy(UFOObject);
-        Destroy(forceSphere);
+        Destroy(GameObject.Find("Tree").gameObject);
+        Destroy(GameObject.Find("UFO").gameObject);
+        Destroy(GameObject.Find("ForceSphere").gameObject);
 
         hasCreatedUFO = false;
         hasCreatedTree = false;

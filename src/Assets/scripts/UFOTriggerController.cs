@@ -40,8 +40,7 @@ public class UFOTriggerController : MonoBehaviour {
 				CountImpurities(collidedObject);
 
 				// Calculates the WinScore based on the time of the simulation
-				float temp = GameObject.Find("GameData").GetComponent<GameData>().currentDuration;
-				GameObject.Find("GameData").GetComponent<GameData>().WinScore = (int)Mathf.Clamp(40000/temp,500,5000);
+				GameObject.Find("GameData").GetComponent<GameData>().WinScore = (int)Mathf.Clamp(40000/GameObject.Find("GameData").GetComponent<GameData>().currentDuration,500,5000);
 
 				// Increments an amount of the UI
 				GameObject.Find ("GameData").GetComponent<GameData> ().NumberOfCompletion++;
