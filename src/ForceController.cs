@@ -28,8 +28,8 @@ public class ForceController : MonoBehaviour {
 
 	void CreateExplosion() {
 			Vector3 explosionPos = transform.position;
-			GameObject gameObject = Instantiate (explosionObject, transform.position, transform.rotation);
-			gameObject.transform.parent = transform;
+			GameObject explosion = Instantiate (explosionObject, transform.position, transform.rotation);
+			explosion.transform.parent = transform;
 			transform.FindChild ("Sphere").GetComponent<AudioSource> ().Play ();
 
 			Collider[] colliders = Physics.OverlapSphere (explosionPos, radius);

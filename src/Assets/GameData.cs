@@ -88,11 +88,11 @@ public class GameData : MonoBehaviour
                     timeSpan = (endTime - startTime).TotalSeconds
                 });
 
-                List<highscore> test = highscoreList.OrderByDescending(x => x.score).ToList();
+                List<highscore> sortedHighscores = highscoreList.OrderByDescending(x => x.score).ToList();
 
                 for (int i = 0; i < highscoreListNumber; i++)
                 {
-                    highscoreList[i] = test[i];
+                    highscoreList[i] = sortedHighscores[i];
                 }
             }
 

@@ -75,17 +75,17 @@ public class UFOTriggerController : MonoBehaviour {
 		for (int i = 0; i < collidedObject.transform.childCount; i++) {
 			if (collidedObject.transform.GetChild (i).gameObject.name.Contains ("BaseCube")) {
 				GameObject.Find ("GameData").GetComponent<GameData> ().NumberOfImpurities++;
-				recursiveCountImpurtities(collidedObject.transform.GetChild(i).gameObject);
+				recursiveCountImpurities(collidedObject.transform.GetChild(i).gameObject);
 			}
 		}
 	}
 
-	void recursiveCountImpurtities(GameObject cube) {
+	void recursiveCountImpurities(GameObject cube) {
 		// Just counts it (it does not delete!)
 		for (int i = 0; i < cube.transform.childCount; i++) {
 			if (cube.transform.GetChild (i).gameObject.name.Contains ("BaseCube")) {
 				GameObject.Find ("GameData").GetComponent<GameData> ().NumberOfImpurities++;
-				recursiveCountImpurtities(cube.transform.GetChild(i).gameObject);
+				recursiveCountImpurities(cube.transform.GetChild(i).gameObject);
 			}
 		}
 	}
