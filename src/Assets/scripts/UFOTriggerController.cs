@@ -40,7 +40,8 @@ public class UFOTriggerController : MonoBehaviour {
 				CountImpurities(collidedObject);
 
 				// Calculates the WinScore based on the time of the simulation
-				GameObject.Find("GameData").GetComponent<GameData>().WinScore = (int)Mathf.Clamp(40000/GameObject.Find("GameData").GetComponent<GameData>().currentDuration,500,5000);
+				float duration = GameObject.Find("GameData").GetComponent<GameData>().currentDuration;
+				GameObject.Find("GameData").GetComponent<GameData>().WinScore = (int)Mathf.Clamp(40000/duration,500,5000);
 
 				// Increments an amount of the UI
 				GameObject.Find ("GameData").GetComponent<GameData> ().NumberOfCompletion++;
